@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -101,6 +102,27 @@ namespace RalveVel.Tests
             using (Serve(1))
                 Assert.Throws<OperationCanceledException>(() => Installer.Install(s => { }, p => { }, new CancellationToken(true)));
             Assert.False(File.Exists(launcher));
+        }
+
+        [Fact]
+        public void UninstallEndsTheGameAndRemovesWhatInstallMade()
+        {
+            using (Serve(1))
+                Install();
+            // The launcher stand-in runs under mono, so it is not seen; it must have written its
+            // line before GameDir goes. A native program copied into GameDir stands for the game.
+            Assert.True(WaitFor(Path.Combine(Installer.GameDir, "started.txt")));
+            string game = Path.Combine(Installer.GameDir, "sleep");
+            File.Copy("/bin/sleep", game);
+            using (Process p = Process.Start(new ProcessStartInfo(game, "60") { UseShellExecute = false }))
+            {
+                Assert.Contains(Installer.RunningFromGame(), r => r.Id == p.Id);
+                Installer.Uninstall();
+                Assert.True(p.HasExited);
+            }
+            Assert.False(Directory.Exists(Installer.GameDir));
+            Assert.False(File.Exists(Path.Combine(Desktop, "AlnoVio.url")));
+            Assert.Null(Registry.CurrentUser.OpenSubKey(UninstallKey));
         }
     }
 }
