@@ -174,7 +174,7 @@ namespace RalveVel
                 "{0} diskində kifayət qədər boş yer yoxdur. AlnoVio təxminən {1} GB tələb edir.",
                 "Kulang ang bakanteng espasyo sa drive {0}. Kailangan ng AlnoVio ng mga {1} GB.",
                 "Espaço livre insuficiente na unidade {0}. O AlnoVio precisa de cerca de {1} GB.",
-                "{0} 드라이브의 여유 공간이 부족합니다. MuExp에는 약 {1}GB가 필요합니다.",
+                "{0} 드라이브의 여유 공간이 부족합니다. AlnoVio에는 약 {1}GB가 필요합니다.",
                 "{0} sürücüsünde yeterli boş alan yok. AlnoVio yaklaşık {1} GB gerektirir." } },
             { "e.other", new[] { "Something went wrong: {0}",
                 "Нещо се обърка: {0}", "Đã xảy ra lỗi: {0}",
@@ -206,7 +206,7 @@ namespace RalveVel
                 "AlnoVio və bütün oyun faylları bu kompüterdən silinsin?",
                 "Alisin ang AlnoVio at lahat ng file ng laro sa computer na ito?",
                 "Remover o AlnoVio e todos os arquivos do jogo deste computador?",
-                "이 컴퓨터에서 MuExp와 모든 게임 파일을 제거할까요?",
+                "이 컴퓨터에서 AlnoVio와 모든 게임 파일을 제거할까요?",
                 "AlnoVio ve tüm oyun dosyaları bu bilgisayardan kaldırılsın mı?" } },
             { "u.running", new[] { "AlnoVio is running. Close the game and the launcher and continue?",
                 "AlnoVio работи. Да затворя ли играта и лаунчъра и да продължа?",
@@ -218,13 +218,13 @@ namespace RalveVel
                 "AlnoVio işləyir. Oyun və başladıcı bağlanıb davam edilsin?",
                 "Tumatakbo ang AlnoVio. Isara ang laro at launcher at magpatuloy?",
                 "O AlnoVio está em execução. Fechar o jogo e o launcher e continuar?",
-                "MuExp가 실행 중입니다. 게임과 런처를 닫고 계속할까요?",
+                "AlnoVio가 실행 중입니다. 게임과 런처를 닫고 계속할까요?",
                 "AlnoVio çalışıyor. Oyun ve başlatıcı kapatılıp devam edilsin mi?" } },
             { "u.done", new[] { "AlnoVio has been removed.", "AlnoVio е премахнат.",
                 "Đã gỡ AlnoVio.", "AlnoVio 已删除。", "AlnoVio удалён.",
                 "ลบ AlnoVio แล้ว", "AlnoVio se ha eliminado.", "AlnoVio silindi.",
                 "Naalis na ang AlnoVio.", "O AlnoVio foi removido.",
-                "MuExp가 제거되었습니다.", "AlnoVio kaldırıldı." } }
+                "AlnoVio가 제거되었습니다.", "AlnoVio kaldırıldı." } }
         };
     }
 }
