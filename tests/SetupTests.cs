@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using Microsoft.Win32;
 using RalveVel.Stubs;
 using Xunit;
@@ -12,9 +13,9 @@ using Xunit;
 namespace RalveVel.Tests
 {
     /// <summary>
-    /// The setup and uninstall jobs, against the download server stand-in on 127.0.0.1. Mono
-    /// reads the game and desktop folders from XDG_DATA_HOME and XDG_DESKTOP_DIR, which point into
-    /// a temporary folder before Installer is first used.
+    /// The setup, uninstall and single-instance jobs, against the download server stand-in on
+    /// 127.0.0.1. Mono reads the game and desktop folders from XDG_DATA_HOME and XDG_DESKTOP_DIR,
+    /// which point into a temporary folder before Installer is first used.
     /// </summary>
     public sealed class SetupTests : IDisposable
     {
@@ -123,6 +124,16 @@ namespace RalveVel.Tests
             Assert.False(Directory.Exists(Installer.GameDir));
             Assert.False(File.Exists(Path.Combine(Desktop, "AlnoVio.url")));
             Assert.Null(Registry.CurrentUser.OpenSubKey(UninstallKey));
+        }
+
+        [Fact]
+        public void SecondCopyExitsAtOnce()
+        {
+            // Mono shares no named mutex between processes, so this process holds it.
+            bool created;
+            using (new Mutex(true, "RalveVel_SingleInstance_v1", out created))
+                Assert.True(RunMain(5000), "a second copy did not exit");
+            Assert.Empty(Application.OpenForms);
         }
     }
 }
