@@ -43,7 +43,6 @@ namespace RalveVel
         public static void Install(Action<string> status, Action<int> progress, CancellationToken ct)
         {
             status(Texts.T("connect"));
-            progress(-1);
             Uri server = Server();
             // setup.txt holds three lines: the launcher's file name, its SHA-256 in hex and the GB
             // that the game needs.
@@ -97,7 +96,7 @@ namespace RalveVel
             }
 
             status(Texts.T("start"));
-            Process.Start(new ProcessStartInfo(launcher) { WorkingDirectory = GameDir, UseShellExecute = false });
+            Process.Start(new ProcessStartInfo(launcher) { WorkingDirectory = GameDir });
         }
 
         private static void Download(Uri from, string to, Action<string> status, Action<int> progress,
