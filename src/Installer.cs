@@ -90,8 +90,6 @@ namespace RalveVel
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(UninstallKey))
             {
                 key.SetValue("DisplayName", "AlnoVio");
-                key.SetValue("DisplayIcon", launcher);
-                key.SetValue("InstallLocation", GameDir);
                 key.SetValue("UninstallString", "\"" + copy + "\" /uninstall");
             }
 
